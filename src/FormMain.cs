@@ -286,6 +286,11 @@ namespace MediaFolderWatcher
                     {
                         strMsg2 = objUserInfo.DisplayStatus;
                     }
+                    else
+                    {
+                        Globals.MaxVideoSizeAllowed = objDbInst.Db.GetVideoMaxSize();
+                        Globals.MaxImageSizeAllowed = objDbInst.Db.GetImageMaxSize();
+                    }
                 }
                 catch (Exception exc)
                 {
@@ -863,8 +868,10 @@ namespace MediaFolderWatcher
                         !string.Equals(strFlowUser, Globals.FlowUser, StringComparison.OrdinalIgnoreCase) ||
                         !string.Equals(strFlowPassword, Globals.FlowPassword, StringComparison.OrdinalIgnoreCase))
                     {
-                        //// get and test the Flow URL
-                        _ = new FlowConnect(Globals.FlowURL);
+                        //// get and test the Flow URL, then store the corrected url and the media service url
+                        FlowConnect objFlowConnect = new FlowConnect(Globals.FlowURL);
+                        Globals.FlowURL = objFlowConnect.FlowServer;
+                        Globals.MediaServiceURL = Globals.GetFlowUrl() + Globals.BaseMediaServiceURL;
 
                         string strMsg = string.Empty;
 
