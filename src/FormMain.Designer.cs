@@ -274,7 +274,7 @@ namespace MediaFolderWatcher
             this.CboHub1.BackColor = System.Drawing.Color.Cornsilk;
             this.CboHub1.Location = new System.Drawing.Point(130, 12);
             this.CboHub1.Name = "CboHub1";
-            this.CboHub1.Size = new System.Drawing.Size(520, 24);
+            this.CboHub1.Size = new System.Drawing.Size(634, 24);
             this.CboHub1.ThemeName = "ControlDefault";
             this.CboHub1.SelectedIndexChanged += new System.EventHandler<Telerik.WinControls.UI.Data.PositionChangedEventArgs>(this.CboHub_SelectedIndexChanged);
             // 
@@ -292,7 +292,7 @@ namespace MediaFolderWatcher
             this.CboBins1.BackColor = System.Drawing.Color.Cornsilk;
             this.CboBins1.Location = new System.Drawing.Point(130, 44);
             this.CboBins1.Name = "CboBins1";
-            this.CboBins1.Size = new System.Drawing.Size(520, 24);
+            this.CboBins1.Size = new System.Drawing.Size(634, 24);
             this.CboBins1.Text = "-- Select a Media Bin --";
             this.CboBins1.ThemeName = "ControlDefault";
             // 
@@ -302,7 +302,7 @@ namespace MediaFolderWatcher
             this.PopupTreeBins1.Controls.Add(this.TvwBins1);
             this.PopupTreeBins1.Location = new System.Drawing.Point(130, 68);
             this.PopupTreeBins1.Name = "PopupTreeBins1";
-            this.PopupTreeBins1.Size = new System.Drawing.Size(520, 260);
+            this.PopupTreeBins1.Size = new System.Drawing.Size(634, 260);
             // 
             // TvwBins1
             // 
@@ -311,7 +311,7 @@ namespace MediaFolderWatcher
             this.TvwBins1.Location = new System.Drawing.Point(0, 0);
             this.TvwBins1.Name = "TvwBins1";
             this.TvwBins1.ShowLines = true;
-            this.TvwBins1.Size = new System.Drawing.Size(518, 258);
+            this.TvwBins1.Size = new System.Drawing.Size(632, 258);
             this.TvwBins1.SelectedNodeChanged += new System.EventHandler<Telerik.WinControls.UI.RadTreeViewEventArgs>(this.TvwBins_SelectedNodeChanged);
             this.TvwBins1.NodeMouseClick += new System.EventHandler<Telerik.WinControls.UI.RadTreeViewEventArgs>(this.TvwBins_NodeMouseClick);
             this.TvwBins1.NodeFormatting += new System.EventHandler<Telerik.WinControls.UI.TreeNodeFormattingEventArgs>(this.TvwBins_NodeFormatting);
@@ -330,13 +330,13 @@ namespace MediaFolderWatcher
             this.TbxAllowedFiles1.Location = new System.Drawing.Point(130, 76);
             this.TbxAllowedFiles1.Name = "TbxAllowedFiles1";
             this.TbxAllowedFiles1.ReadOnly = true;
-            this.TbxAllowedFiles1.Size = new System.Drawing.Size(479, 24);
+            this.TbxAllowedFiles1.Size = new System.Drawing.Size(593, 24);
             this.TbxAllowedFiles1.TextChanged += new System.EventHandler(this.TbxAllowedExts_TextChanged);
             // 
             // BtnSetAllowedFiles1
             // 
             this.BtnSetAllowedFiles1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.BtnSetAllowedFiles1.Location = new System.Drawing.Point(615, 75);
+            this.BtnSetAllowedFiles1.Location = new System.Drawing.Point(729, 75);
             this.BtnSetAllowedFiles1.Name = "BtnSetAllowedFiles1";
             this.BtnSetAllowedFiles1.Size = new System.Drawing.Size(35, 26);
             this.BtnSetAllowedFiles1.Text = "...";
@@ -355,13 +355,13 @@ namespace MediaFolderWatcher
             this.TbxWatchFolder1.BackColor = System.Drawing.Color.Cornsilk;
             this.TbxWatchFolder1.Location = new System.Drawing.Point(130, 108);
             this.TbxWatchFolder1.Name = "TbxWatchFolder1";
-            this.TbxWatchFolder1.Size = new System.Drawing.Size(439, 24);
+            this.TbxWatchFolder1.Size = new System.Drawing.Size(553, 24);
             this.TbxWatchFolder1.TextChanged += new System.EventHandler(this.TbxWatchFolder_TextChanged);
             // 
             // BtnBrowseFolder1
             // 
             this.BtnBrowseFolder1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.BtnBrowseFolder1.Location = new System.Drawing.Point(575, 107);
+            this.BtnBrowseFolder1.Location = new System.Drawing.Point(689, 107);
             this.BtnBrowseFolder1.Name = "BtnBrowseFolder1";
             this.BtnBrowseFolder1.Size = new System.Drawing.Size(75, 26);
             this.BtnBrowseFolder1.Text = "Browse";
@@ -379,7 +379,7 @@ namespace MediaFolderWatcher
             // BtnClearMsgs1
             // 
             this.BtnClearMsgs1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.BtnClearMsgs1.Location = new System.Drawing.Point(510, 144);
+            this.BtnClearMsgs1.Location = new System.Drawing.Point(624, 144);
             this.BtnClearMsgs1.Name = "BtnClearMsgs1";
             this.BtnClearMsgs1.Size = new System.Drawing.Size(140, 30);
             this.BtnClearMsgs1.Text = "Clear Messages";
