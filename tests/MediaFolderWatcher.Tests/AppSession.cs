@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using MineRia;
 using Telerik.WinControls.UI;
@@ -62,6 +63,17 @@ namespace MediaFolderWatcher.Tests
                 string[] arrParts = strLine.Split('|');
                 iniFile.WriteValue(arrParts[0], arrParts[1], arrParts[2]);
             }
+        }
+
+        /// <summary>
+        /// Settings for a first tab that can start watching a new folder, which is returned, into
+        /// bin A3 (13) of Alpha.
+        /// </summary>
+        public static string WriteWatchSettings(params string[] arrMore)
+        {
+            string strDir = TestFlow.TempDir("watch");
+            WriteSettings(new[] { "Hubs|Hub Name #1|Alpha", "Bins|Bin ID #1|13", "Files|Filter List #1|.mp4;.jpg", "Folders|Watch Folder #1|" + strDir }.Concat(arrMore).ToArray());
+            return strDir;
         }
 
         /// <summary>

@@ -30,16 +30,6 @@ namespace MediaFolderWatcher.Tests
             return new DBSupport().GetMediaItemsForBin(new BinInfo() { ID = nBinID });
         }
 
-        /// <summary>
-        /// Settings for a first tab that can start watching a new folder into bin A3 (13) of Alpha.
-        /// </summary>
-        private static string watchSettings(params string[] arrMore)
-        {
-            string strDir = TestFlow.TempDir("watch");
-            AppSession.WriteSettings(new[] { "Hubs|Hub Name #1|Alpha", "Bins|Bin ID #1|13", "Files|Filter List #1|.mp4;.jpg", "Folders|Watch Folder #1|" + strDir }.Concat(arrMore).ToArray());
-            return strDir;
-        }
-
         private static AppSession startWatching()
         {
             AppSession app = new AppSession();
@@ -182,7 +172,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job06_StartWatchingNeedsAllInputsAndLocksThem()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = new AppSession())
             {
                 RadButton btnStart = app.Control<RadButton>("BtnStart1");
@@ -209,7 +199,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job07_NewFilesOfAllowedTypesAreImported()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             Directory.CreateDirectory(Path.Combine(strDir, "sub"));
             using (AppSession app = startWatching())
             {
@@ -226,7 +216,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job08_ChangedFilesAreImportedAgain()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
             {
                 string strFile = Path.Combine(strDir, "upd8.mp4");
@@ -242,7 +232,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job09_RenamedFilesAreImportedUnderTheNewName()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
             {
                 File.WriteAllBytes(Path.Combine(strDir, "old9.mp4"), new byte[500]);
@@ -257,7 +247,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job10_DeletedFilesAreRemovedFromTheBin()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
             {
                 string strFile = Path.Combine(strDir, "gone10.mp4");
@@ -333,7 +323,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job13_StartAllStopAllAndStartWatchingOnLaunch()
         {
-            watchSettings("Setup|Start Watching All Instances on App Launch|True");
+            AppSession.WriteWatchSettings("Setup|Start Watching All Instances on App Launch|True");
             using (AppSession app = new AppSession())
             {
                 RadButton btnStart = app.Control<RadButton>("BtnStart1");
@@ -422,7 +412,7 @@ namespace MediaFolderWatcher.Tests
         [Fact]
         public void Job16_ClearMessagesAndExitSavesTheTabs()
         {
-            string strDir = watchSettings();
+            string strDir = AppSession.WriteWatchSettings();
             string strOther = TestFlow.TempDir("other");
             using (AppSession app = startWatching())
             {
