@@ -71,6 +71,9 @@ namespace Telerik.WinControls
 
 namespace Telerik.WinControls.Enumerations
 {
+    /// <summary>
+    /// The check state of a toggling item; RadMenuItem.IsChecked stands for it here.
+    /// </summary>
     public enum ToggleState
     {
         Off,
@@ -88,8 +91,6 @@ namespace Telerik.WinControls.Data
 
 namespace Telerik.WinControls.UI
 {
-    using Telerik.WinControls.Enumerations;
-
     public class RadForm : Form
     {
         public string ThemeName { get; set; }
@@ -152,14 +153,6 @@ namespace Telerik.WinControls.UI
 
     public class RadMenuItem : ToolStripMenuItem
     {
-        public RadMenuItem()
-        {
-        }
-
-        public RadMenuItem(string strText) : base(strText)
-        {
-        }
-
         public ToolStripItemCollection Items
         {
             get { return DropDownItems; }
@@ -169,12 +162,6 @@ namespace Telerik.WinControls.UI
         {
             get { return Checked; }
             set { Checked = value; }
-        }
-
-        public ToggleState ToggleState
-        {
-            get { return Checked ? ToggleState.On : ToggleState.Off; }
-            set { Checked = (value == ToggleState.On); }
         }
     }
 

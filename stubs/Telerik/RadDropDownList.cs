@@ -46,11 +46,6 @@ namespace Telerik.WinControls.UI
             get { return m_objOwner.BaseItems.Count; }
         }
 
-        public object this[int nIndex]
-        {
-            get { return m_objOwner.BaseItems[nIndex]; }
-        }
-
         public int Add(object objItem)
         {
             return m_objOwner.BaseItems.Add(objItem);

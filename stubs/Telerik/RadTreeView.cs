@@ -50,11 +50,6 @@ namespace Telerik.WinControls.UI
             get { return m_colNodes.Count; }
         }
 
-        public RadTreeNode this[int nIndex]
-        {
-            get { return (RadTreeNode)m_colNodes[nIndex]; }
-        }
-
         public void Add(RadTreeNode objNode)
         {
             m_colNodes.Add(objNode);

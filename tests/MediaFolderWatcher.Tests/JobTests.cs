@@ -89,13 +89,13 @@ namespace MediaFolderWatcher.Tests
             using (AppSession app = new AppSession())
             {
                 RadDropDownList cboHub = app.Control<RadDropDownList>("CboHub1");
-                Assert.Equal(new object[] { "Alpha", "Beta" }, Ui.Get(() => new[] { cboHub.Items[0], cboHub.Items[1] }));
+                Assert.Equal(new object[] { "Alpha", "Beta" }, Ui.Get(() => ((ComboBox)cboHub).Items.Cast<object>().ToArray()));
                 Assert.Equal(1, Ui.Get(() => cboHub.SelectedIndex));
 
                 Ui.Run(() => cboHub.SelectedIndex = 0);
                 RadTreeView tvwBins = app.Control<RadTreeView>("TvwBins1");
                 RadPopupEditor cboBins = app.Control<RadPopupEditor>("CboBins1");
-                RadTreeNode objNode = Ui.Get(() => tvwBins.Nodes[0].Nodes[0]);
+                RadTreeNode objNode = Ui.Get(() => tvwBins.Nodes.First().Nodes.First());
                 Assert.Equal("A2", objNode.Text);
                 Assert.Equal(2, Ui.Get(() => tvwBins.Nodes.Count));
 
@@ -348,10 +348,10 @@ namespace MediaFolderWatcher.Tests
             using (AppSession app = new AppSession())
             {
                 RadDropDownList cboHub = app.Control<RadDropDownList>("CboHub1");
-                Assert.Equal("Alpha", Ui.Get(() => cboHub.Items[0]));
+                Assert.Equal("Alpha", Ui.Get(() => ((ComboBox)cboHub).Items[0]));
                 Ui.OnDialog<FormPrefs>(frm => answerPrefs(frm, strOtherUrl, TestFlow.User, TestFlow.Password));
                 Ui.Run(() => app.Control<RadMenuItem>("MenuItemFilePrefs").PerformClick());
-                Assert.Equal(new object[] { "Gamma", "Delta" }, Ui.Get(() => new[] { cboHub.Items[0], cboHub.Items[1] }));
+                Assert.Equal(new object[] { "Gamma", "Delta" }, Ui.Get(() => ((ComboBox)cboHub).Items.Cast<object>().ToArray()));
                 Assert.Equal("http://" + strOtherUrl, Globals.FlowURL);
 
                 Ui.OnDialog<FormPrefs>(frm => answerPrefs(frm, strOtherUrl, "other", "pw2"));
