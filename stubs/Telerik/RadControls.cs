@@ -93,7 +93,6 @@ namespace Telerik.WinControls.UI
 {
     public class RadForm : Form
     {
-        public string ThemeName { get; set; }
     }
 
     public class RadButton : Button
@@ -103,12 +102,10 @@ namespace Telerik.WinControls.UI
 
     public class RadLabel : Label
     {
-        public string ThemeName { get; set; }
     }
 
     public class RadCheckBox : CheckBox
     {
-        public string ThemeName { get; set; }
     }
 
     public class RadTextBoxElement : RadElement
@@ -137,8 +134,6 @@ namespace Telerik.WinControls.UI
 
     public class RadListView : ListView
     {
-        public string ThemeName { get; set; }
-
         public RadListView()
         {
             View = View.List;
@@ -148,7 +143,6 @@ namespace Telerik.WinControls.UI
 
     public class RadMenu : MenuStrip
     {
-        public string ThemeName { get; set; }
     }
 
     public class RadMenuItem : ToolStripMenuItem

@@ -203,7 +203,6 @@ namespace Telerik.WinControls.UI
         private readonly ContextMenuStrip m_mnuTab = new ContextMenuStrip();
         private RadPageViewPage m_objMenuPage;
 
-        public string ThemeName { get; set; }
         public RadPageViewPageCollection Pages { get; }
         public RadPageViewElement ViewElement { get; }
         public event EventHandler<RadPageViewCancelEventArgs> PageRemoving;
