@@ -33,12 +33,6 @@ namespace Telerik.WinControls.UI
 
     public class RadPageViewEditorEventArgs : EventArgs
     {
-        public IValueEditor Editor { get; }
-
-        public RadPageViewEditorEventArgs(IValueEditor objEditor)
-        {
-            Editor = objEditor;
-        }
     }
 
     public class RadPageViewPageCollection
@@ -108,7 +102,7 @@ namespace Telerik.WinControls.UI
             objEditor.TextBox.BringToFront();
             objEditor.TextBox.Focus();
             ActiveEditor = objEditor;
-            EditorInitialized?.Invoke(this, new RadPageViewEditorEventArgs(objEditor));
+            EditorInitialized?.Invoke(this, new RadPageViewEditorEventArgs());
         }
 
         /// <summary>
