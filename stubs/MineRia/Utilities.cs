@@ -31,7 +31,7 @@ namespace MineRia
         }
 
         /// <summary>
-        /// Opens a URL or file with the desktop; waits for it to end when bWait is true.
+        /// Opens a URL or file with the desktop (xdg-open on Linux); waits for it to end when bWait is true.
         /// </summary>
         public static void StartProcess(string strTarget, bool bWait)
         {
@@ -42,8 +42,10 @@ namespace MineRia
             }
             try
             {
-                ProcessStartInfo objInfo = new ProcessStartInfo(strTarget);
-                objInfo.UseShellExecute = true;
+                // Mono cannot shell-execute a URL or document on Linux: hand it to the freedesktop opener there.
+                ProcessStartInfo objInfo = Environment.OSVersion.Platform == PlatformID.Unix
+                    ? new ProcessStartInfo("xdg-open", "\"" + strTarget + "\"") { UseShellExecute = false }
+                    : new ProcessStartInfo(strTarget) { UseShellExecute = true };
                 using (Process objProcess = Process.Start(objInfo))
                 {
                     if (bWait && objProcess != null)

@@ -200,6 +200,13 @@ namespace Telerik.WinControls.UI
             raiseSelectedNodeChanged(objNode);
         }
 
+        protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
+        {
+            // A mouse press also selects when it focuses the tree.
+            e.Cancel = MouseButtons != MouseButtons.None && isPlusMinus(PointToClient(MousePosition));
+            base.OnBeforeSelect(e);
+        }
+
         protected override void OnAfterSelect(TreeViewEventArgs e)
         {
             base.OnAfterSelect(e);
@@ -209,12 +216,18 @@ namespace Telerik.WinControls.UI
         protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
         {
             base.OnNodeMouseClick(e);
-            if (e.Node is RadTreeNode objNode)
+            if (e.Node is RadTreeNode objNode && !isPlusMinus(e.Location))
             {
                 // A click selects the node before the click is reported.
                 SelectNode(objNode);
                 NodeMouseClick?.Invoke(TreeViewElement, new RadTreeViewEventArgs(objNode));
             }
+        }
+
+        // A click on a node's +/- box only opens or closes the node.
+        private bool isPlusMinus(Point ptClient)
+        {
+            return HitTest(ptClient).Location == TreeViewHitTestLocations.PlusMinus;
         }
 
         private void raiseSelectedNodeChanged(RadTreeNode objNode)
