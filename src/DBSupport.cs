@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
@@ -30,7 +31,7 @@ namespace MediaFolderWatcher
             {
                 string webMethod = "ValidateUserForMediaServices";
                 string xmlMessage = getSOAPRequestStart(webMethod) +
-                    "<user>" + strFlowUser + "</user><password>" + strFlowPassword + "</password>";
+                    "<user>" + SecurityElement.Escape(strFlowUser) + "</user><password>" + SecurityElement.Escape(strFlowPassword) + "</password>";
                 if (!string.IsNullOrEmpty(strApiKey))
                 {
                     xmlMessage += "<apiKey>" + strApiKey + "</apiKey>";
@@ -99,7 +100,7 @@ namespace MediaFolderWatcher
             {
                 string webMethod = "GetUserContentGroups";
                 string xmlMessage = getSOAPRequestStart(webMethod) +
-                    "<user>" + Globals.FlowUser + "</user><password>" + Globals.FlowPassword + "</password>";
+                    "<user>" + SecurityElement.Escape(Globals.FlowUser) + "</user><password>" + SecurityElement.Escape(Globals.FlowPassword) + "</password>";
                 if (!string.IsNullOrEmpty(Globals.FlowApiKey))
                 {
                     xmlMessage += "<apiKey>" + Globals.FlowApiKey + "</apiKey>";
@@ -325,7 +326,7 @@ namespace MediaFolderWatcher
                         strResult = sr.ReadToEnd();
                     }
                 }
-                // A parse failure inside the block below is swallowed, so the caller gets whatever
+                // A parse failure inside the block below is logged, and the caller gets whatever
                 // items were read before the bad element.
                 if (strResult != null)
                 {
@@ -377,8 +378,9 @@ namespace MediaFolderWatcher
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        ErrorLog.LogError(String.Format("GetMediaItemsForBin '{0}'", objBin.DisplayName) + " failed. Reason: " + ex.Message);
                     }
                 }
             }
@@ -717,7 +719,7 @@ namespace MediaFolderWatcher
         string encodeWebSafeString(string strValue)
         {
             // URI-escaping first and HTML-encoding second is the exact inverse of
-            // decodeWebSafeString, which HTML-decodes first and URL-decodes second; change both
+            // decodeWebSafeString, which HTML-decodes first and URI-unescapes second; change both
             // together.
             string strResult = System.Web.HttpUtility.HtmlEncode(Uri.EscapeUriString(strValue));
             return strResult;
@@ -726,7 +728,7 @@ namespace MediaFolderWatcher
         {
             // Bin names and broadcast names coming back from the service are read through this
             // decode, so they must have been sent through encodeWebSafeString.
-            string strResult = System.Web.HttpUtility.UrlDecode(System.Web.HttpUtility.HtmlDecode(strValue));
+            string strResult = Uri.UnescapeDataString(System.Web.HttpUtility.HtmlDecode(strValue));
             return strResult;
         }
 

@@ -860,13 +860,14 @@ namespace MediaFolderWatcher
                     DbPoolInst objDbInst = Globals.DbInstMgr.GetDbInst(true, "ShowPreferences");
                     if (objDbInst == null || !objDbInst.Db.Inited)
                     {
+                        Globals.DbInstMgr.FreeDbInst(objDbInst);
                         return;
                     }
 
                     //// did the flow url, username or password change
                     if (!string.Equals(strFlowURL, Globals.FlowURL, StringComparison.OrdinalIgnoreCase) ||
                         !string.Equals(strFlowUser, Globals.FlowUser, StringComparison.OrdinalIgnoreCase) ||
-                        !string.Equals(strFlowPassword, Globals.FlowPassword, StringComparison.OrdinalIgnoreCase))
+                        !string.Equals(strFlowPassword, Globals.FlowPassword, StringComparison.Ordinal))
                     {
                         //// get and test the Flow URL, then store the corrected url and the media service url
                         FlowConnect objFlowConnect = new FlowConnect(Globals.FlowURL);
@@ -1896,6 +1897,7 @@ namespace MediaFolderWatcher
         /// <summary>
         /// The file's extension is lower-cased and searched for as text inside the joined allowed
         /// list, so stored entries are expected in lower case with a leading period, e.g. ".mp4".
+        /// A name without an extension is never allowed.
         /// </summary>
         private bool isFileExtAllowed(string strFile, List<string> lstAllowedExts)
         {
@@ -1904,7 +1906,7 @@ namespace MediaFolderWatcher
             string strAllowedExt = Globals.GetStringFromList(lstAllowedExts);
             string strExt = Path.GetExtension(strFile).ToLower();
 
-            bAllowed = strAllowedExt.Contains(strExt);
+            bAllowed = strExt.Length > 0 && strAllowedExt.Contains(strExt);
 
             return bAllowed;
         }
@@ -2279,7 +2281,7 @@ namespace MediaFolderWatcher
             int nBinID = Globals.LstBinIDsSelected[nIdx];
             // The selected BinInfo is restored from the saved ID before the tree finishes binding,
             // so Start can be enabled at once.
-            Globals.LstBinsSelected[nIdx] = lstBins.Where(b => b.ID == nBinID).FirstOrDefault();
+            Globals.LstBinsSelected[nIdx] = lstBins?.Where(b => b.ID == nBinID).FirstOrDefault();
 
             Timer tmrFillBins = this.m_lstTmrFillBins[nIdx];
             // Restarting the timer postpones the node-selection step until the bound tree has
@@ -2529,8 +2531,9 @@ namespace MediaFolderWatcher
 
                 //// get file list of all dst files including converting src paths into dst paths
                 List<FileInfo> lstDstFiles = new List<FileInfo>();
-                // Destination files are listed folder by folder from the subfolder list taken
-                // above.
+                // Destination files are listed from the root, then folder by folder from the
+                // subfolder list taken above.
+                lstDstFiles.AddRange(dirDst.GetFiles("*", SearchOption.TopDirectoryOnly));
                 for (int i = 0; i < lstDstFolders.Count; i++)
                 {
                     FileInfo[] arrDstFiles = lstDstFolders[i].GetFiles("*", SearchOption.TopDirectoryOnly);
@@ -2720,13 +2723,14 @@ namespace MediaFolderWatcher
             }
 
             bool bFailed = false;
+            ActionResult ar = ActionResult.Failed;
 
             try
             {
-                ActionResult ar = this.importMedia(objBin, strSrcFile, objDbInst);
-                // Only CriticalFail or a thrown exception counts as failure. Every other result,
-                // including Failed and Cancelled, takes the non-failure path, which includes the
-                // delete-after-import step below.
+                ar = this.importMedia(objBin, strSrcFile, objDbInst);
+                // Only CriticalFail or a thrown exception counts as failure. Every other result
+                // takes the non-failure path, but the delete-after-import step below skips a file
+                // whose import Failed or was Cancelled.
                 if (ar == ActionResult.CriticalFail)
                 {
                     bFailed = true;
@@ -2755,7 +2759,7 @@ namespace MediaFolderWatcher
             {
                 // The Deleted event raised by this File.Delete is dropped in
                 // FileSysWatcher_Deleted while this setting is on.
-                if (Globals.DeleteFileAfterEventProcessed)
+                if (Globals.DeleteFileAfterEventProcessed && ar != ActionResult.Failed && ar != ActionResult.Cancelled)
                 {
                     try
                     {
@@ -2889,10 +2893,11 @@ namespace MediaFolderWatcher
             }
 
             bool bFailed = false;
+            ActionResult ar = ActionResult.Failed;
 
             try
             {
-                ActionResult ar = this.importMedia(objBin, strSrcFile, objDbInst);
+                ar = this.importMedia(objBin, strSrcFile, objDbInst);
                 if (ar == ActionResult.CriticalFail)
                 {
                     bFailed = true;
@@ -2919,7 +2924,7 @@ namespace MediaFolderWatcher
             }
             else
             {
-                if (Globals.DeleteFileAfterEventProcessed)
+                if (Globals.DeleteFileAfterEventProcessed && ar != ActionResult.Failed && ar != ActionResult.Cancelled)
                 {
                     try
                     {

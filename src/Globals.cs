@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using MineRia;
 using System.Windows.Forms;
 
@@ -79,8 +81,8 @@ namespace MediaFolderWatcher
             DebugLog = iniFile.ReadValueSaveIfMissing("Logs", "Debug", DebugLog);
             FlowURL = iniFile.ReadValue("Flow", "URL", FlowURL);
             FlowUser = iniFile.ReadValue("Flow", "Userid", FlowUser);
-            FlowPassword = iniFile.ReadValue("Flow", "Password", FlowPassword);
-            FlowApiKey = iniFile.ReadValue("Flow", "API Key", FlowApiKey);
+            FlowPassword = unprotectSecret(iniFile.ReadValue("Flow", "Password", FlowPassword));
+            FlowApiKey = unprotectSecret(iniFile.ReadValue("Flow", "API Key", FlowApiKey));
             DeleteFileAfterEventProcessed = iniFile.ReadValueSaveIfMissing("File Actions", "Delete File After Event Processed", DeleteFileAfterEventProcessed);
             IgnoreFileEventDelete = iniFile.ReadValueSaveIfMissing("File Actions", "Ignore File Event Delete", IgnoreFileEventDelete);
             IgnoreFileEventRename = iniFile.ReadValueSaveIfMissing("File Actions", "Ignore File Event Rename", IgnoreFileEventRename);
@@ -143,8 +145,8 @@ namespace MediaFolderWatcher
             iniFile.WriteValue("Logs", "Debug", DebugLog);
             iniFile.WriteValue("Flow", "URL", FlowURL);
             iniFile.WriteValue("Flow", "Userid", FlowUser);
-            iniFile.WriteValue("Flow", "Password", FlowPassword);
-            iniFile.WriteValue("Flow", "API Key", FlowApiKey);
+            iniFile.WriteValue("Flow", "Password", protectSecret(FlowPassword));
+            iniFile.WriteValue("Flow", "API Key", protectSecret(FlowApiKey));
             iniFile.WriteValue("File Actions", "Delete File After Event Processed", DeleteFileAfterEventProcessed);
             iniFile.WriteValue("File Actions", "Ignore File Event Delete", IgnoreFileEventDelete);
             iniFile.WriteValue("File Actions", "Ignore File Event Rename", IgnoreFileEventRename);
@@ -172,6 +174,31 @@ namespace MediaFolderWatcher
                 {
                     iniFile.WriteValue("Files", String.Format("Filter List #{0}", ii + 1), GetStringFromList(LstAllowedFileExts[ii]));
                 }
+            }
+        }
+
+        /// <summary>
+        /// The password and API key are kept in settings.ini encrypted for the current user
+        /// (Base64 of DPAPI data), as the file is shared by every user of the machine.
+        /// </summary>
+        private static string protectSecret(string strValue)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(strValue), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// A value that does not decrypt for this user, such as one typed into the file, is read
+        /// as it is.
+        /// </summary>
+        private static string unprotectSecret(string strValue)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(strValue), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception)
+            {
+                return strValue;
             }
         }
 

@@ -88,10 +88,6 @@ namespace MediaFolderWatcher
                         return false;
                     }
                 }
-            }
-
-            lock (m_alsCmds.SyncRoot)
-            {
                 m_alsCmds.Add(xprCmd);
             }
 
@@ -472,8 +468,8 @@ namespace MediaFolderWatcher
         {
             if (nDuration > 0)
             {
-                // 1 ms is 10,000 ticks: 3 gives (int)(999,990 + 0.4) = 999,990 ticks.
-                return (int)((nDuration * 33.333 * 10000) + 0.4);
+                // 1 ms is 10,000 ticks: 3 gives (long)(999,990 + 0.4) = 999,990 ticks.
+                return (long)((nDuration * 33.333 * 10000) + 0.4);
             }
             return 0;
         }

@@ -113,6 +113,17 @@ namespace MediaFolderWatcher.Tests
                 Assert.True(Ui.WaitFor(() => app.Control<RadPopupEditor>("CboBins1").Text == "A2"));
                 Assert.Equal(0, Ui.Get(() => app.Control<RadDropDownList>("CboHub1").SelectedIndex));
                 Assert.Equal(12, Globals.LstBinsSelected[0].ID);
+
+                // With every pooled Db instance busy, choosing a hub leaves the bin tree empty.
+                List<DbPoolInst> lstHeld = new List<DbPoolInst>();
+                for (DbPoolInst objHeld; (objHeld = Globals.DbInstMgr.GetDbInst(false)) != null;)
+                {
+                    lstHeld.Add(objHeld);
+                }
+                Ui.Run(() => app.Control<RadDropDownList>("CboHub1").SelectedIndex = 1);
+                Assert.Equal(0, Ui.Get(() => app.Control<RadTreeView>("TvwBins1").Nodes.Count));
+                Assert.Null(Globals.LstBinsSelected[0]);
+                lstHeld.ForEach(Globals.DbInstMgr.FreeDbInst);
             }
         }
 
@@ -205,10 +216,12 @@ namespace MediaFolderWatcher.Tests
             {
                 File.WriteAllBytes(Path.Combine(strDir, "big.jpg"), new byte[TestFlow.ImageLimit + 1]);
                 File.WriteAllText(Path.Combine(strDir, "notes.txt"), "text");
+                File.WriteAllText(Path.Combine(strDir, "noext7"), "text");
                 File.WriteAllBytes(Path.Combine(strDir, "sub", "new7.mp4"), new byte[1000]);
                 Assert.True(waitForMedia(13, "new7.mp4"));
                 Assert.True(Ui.WaitFor(() => app.Log().Contains("new7.mp4' imported into Bin 'A3'")));
                 Assert.Contains("File Created (Ignored - extension not allowed)", app.Log());
+                Assert.Contains("File Created (Ignored - extension not allowed): '" + Path.Combine(strDir, "noext7") + "'", app.Log());
                 Assert.DoesNotContain(mediaInBin(13), m => m.Name == "big");
             }
         }

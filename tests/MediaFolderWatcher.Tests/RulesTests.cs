@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using MineRia;
 using Xunit;
 using static MediaFolderWatcher.ActionResult;
 using static MediaFolderWatcher.ExistsAction;
@@ -251,6 +252,8 @@ namespace MediaFolderWatcher.Tests
                 Globals.LstBinIDsSelected = new List<int> { 11, 22 };
                 Globals.LstAllowedFileExts = new List<List<string>> { new List<string> { ".mp4", ".mov" }, new List<string> { ".png" } };
                 Globals.WritePreferences();
+                Assert.NotEqual("p1", new IniFile(strIni).ReadValue("Flow", "Password", ""));
+                Assert.NotEqual("k1", new IniFile(strIni).ReadValue("Flow", "API Key", ""));
 
                 Globals.VerboseLog = Globals.DebugLog = Globals.StartWatchOnAppLaunch = true;
                 Globals.DeleteFileAfterEventProcessed = Globals.IgnoreFileEventDelete = Globals.IgnoreFileEventRename = false;

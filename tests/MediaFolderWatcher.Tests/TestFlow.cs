@@ -17,7 +17,7 @@ namespace MediaFolderWatcher.Tests
     public static class TestFlow
     {
         public const string User = "tester";
-        public const string Password = "secret";
+        public const string Password = "se&c<ret";
         public const int ImageLimit = 2000;
         public const int VideoLimit = 500000;
 
@@ -28,7 +28,7 @@ namespace MediaFolderWatcher.Tests
   </Preferences>
   <Limits video='500000' image='2000' />
   <Users>
-    <User name='tester' password='secret' id='5' userGroup='Testers'><ContentGroup id='1' /><ContentGroup id='2' /></User>
+    <User name='tester' password='se&amp;c&lt;ret' id='5' userGroup='Testers'><ContentGroup id='1' /><ContentGroup id='2' /></User>
     <User name='other' password='pw2' id='6' userGroup='Others'><ContentGroup id='2' /></User>
   </Users>
   <ContentGroups>

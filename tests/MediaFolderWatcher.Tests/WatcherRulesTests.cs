@@ -131,7 +131,43 @@ namespace MediaFolderWatcher.Tests
                 Assert.False(File.Exists(strFile));
                 System.Threading.Thread.Sleep(1000);
                 Assert.Contains(new DBSupport().GetMediaItemsForBin(new BinInfo() { ID = 13 }), m => m.Filename == "once.mp4");
+
+                // A file that the bin refuses is kept, both when created and when changed.
+                string strBig = Path.Combine(strDir, "big.mp4");
+                Func<int, bool> funcRefused = nTimes =>
+                {
+                    using (StreamReader sr = new StreamReader(new FileStream(MineRia.ErrorLog.CurrentLogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    {
+                        return sr.ReadToEnd().Split(new[] { strBig + "' failed. Reason: Video file is too big." }, StringSplitOptions.None).Length > nTimes;
+                    }
+                };
+                File.WriteAllBytes(strBig, new byte[TestFlow.VideoLimit + 1]);
+                Assert.True(Ui.WaitFor(() => funcRefused(1), 15000));
+                Assert.False(Ui.WaitFor(() => !File.Exists(strBig), 1000));
+                File.AppendAllText(strBig, "more");
+                Assert.True(Ui.WaitFor(() => funcRefused(2), 15000));
+                Assert.False(Ui.WaitFor(() => !File.Exists(strBig), 1000));
             }
+        }
+
+        [Fact]
+        public void Worker_SyncAllDeletesWhatTheSourceLacksAndKeepsNewerFiles()
+        {
+            string strSrc = TestFlow.TempDir("src");
+            string strDst = TestFlow.TempDir("dst");
+            File.WriteAllText(Path.Combine(strSrc, "a.mp4"), "a");
+            File.WriteAllText(Path.Combine(strDst, "a.mp4"), "newer");
+            File.SetLastWriteTime(Path.Combine(strDst, "a.mp4"), DateTime.Now.AddHours(1));
+            File.WriteAllText(Path.Combine(strDst, "old.mp4"), "old");
+            Directory.CreateDirectory(Path.Combine(strDst, "gone"));
+            AppSession.WriteSettings();
+            using (AppSession app = new AppSession())
+            {
+                Globals.FileSysCmdEng.SendXPrCmd(XPrCmdType.FileSysSyncAll, strSrc, strDst);
+                Assert.True(Ui.WaitFor(() => !Directory.Exists(Path.Combine(strDst, "gone"))));
+            }
+            Assert.Equal("newer", File.ReadAllText(Path.Combine(strDst, "a.mp4")));
+            Assert.False(File.Exists(Path.Combine(strDst, "old.mp4")));
         }
     }
 }
