@@ -248,7 +248,7 @@ namespace MediaFolderWatcher
                         nWakeUpTick = 0;
                     }
 
-                    int nFondIndex = -1;
+                    int nFoundIndex = -1;
                     long nFoundCmdTimeWait = long.MaxValue;
                     for (int jj = 0; jj < m_alsCmds.Count; jj++)
                     {
@@ -259,7 +259,7 @@ namespace MediaFolderWatcher
                             if (nTimeToExecute < nFoundCmdTimeWait)
                             {
                                 nFoundCmdTimeWait = nTimeToExecute;
-                                nFondIndex = jj;
+                                nFoundIndex = jj;
                             }
                         }
                     }
@@ -268,9 +268,9 @@ namespace MediaFolderWatcher
                     {
                         // The most overdue timed command is not yet due, so drop it. A future
                         // timed command then cannot be picked, and untimed commands still run.
-                        if (nFondIndex >= 0 && nFoundCmdTimeWait > 0)
+                        if (nFoundIndex >= 0 && nFoundCmdTimeWait > 0)
                         {
-                            nFondIndex = -1;
+                            nFoundIndex = -1;
                         }
                         int nCmdIndex = -1;
                         for (int ii = 0; ii < m_alsCmds.Count; ii++)
@@ -278,7 +278,7 @@ namespace MediaFolderWatcher
                             var cmd = (XPrCmd)m_alsCmds[ii];
                             if (cmd.ExecuteAtTime > 0)
                             {
-                                if (nFondIndex == ii)
+                                if (nFoundIndex == ii)
                                 {
                                     nCmdIndex = ii;
                                     break;
