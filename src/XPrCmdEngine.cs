@@ -81,9 +81,9 @@ namespace MediaFolderWatcher
         {
             lock (m_alsCmds.SyncRoot)
             {
-                foreach (var cmd in m_alsCmds)
+                foreach (XPrCmd cmd in m_alsCmds)
                 {
-                    if (areCmdsSame((XPrCmd)cmd, xprCmd))
+                    if (areCmdsSame(cmd, xprCmd))
                     {
                         return false;
                     }
@@ -337,9 +337,9 @@ namespace MediaFolderWatcher
                 }
                 if (!bFound)
                 {
-                    foreach (var cmd in m_alsCmds)
+                    foreach (XPrCmd cmd in m_alsCmds)
                     {
-                        if (areCmdsSame((XPrCmd)cmd, cmdCheck))
+                        if (areCmdsSame(cmd, cmdCheck))
                         {
                             bFound = true;
                             break;
@@ -378,35 +378,35 @@ namespace MediaFolderWatcher
                 }
                 if (!bFound)
                 {
-                    foreach (var cmd in m_alsCmds)
+                    foreach (XPrCmd cmd in m_alsCmds)
                     {
-                        if (areCmdsSame((XPrCmd)cmd, cmdCheck))
+                        if (areCmdsSame(cmd, cmdCheck))
                         {
                             bFound = true;
-                            nSchedTick = ((XPrCmd)cmd).ExecuteAtTime;
-                            if (cmdCheck.ExecuteAtTime <= ((XPrCmd)cmd).ExecuteAtTime)
+                            nSchedTick = cmd.ExecuteAtTime;
+                            if (cmdCheck.ExecuteAtTime <= cmd.ExecuteAtTime)
                             {
                                 break;
                             }
                             bool bModifyCmd = true;
-                            if (((XPrCmd)cmd).IsDelayed)
+                            if (cmd.IsDelayed)
                             {
                                 // Don't delay indefinitely, as the command will then never invoke
-                                if (((XPrCmd)cmd).ExecuteAtTime - ((XPrCmd)cmd).OrgExecuteAtTime >= XPrCmd.MAX_DELAY_TICKS)
+                                if (cmd.ExecuteAtTime - cmd.OrgExecuteAtTime >= XPrCmd.MAX_DELAY_TICKS)
                                 {
                                     bModifyCmd = false;
                                 }
                             }
                             else
                             {
-                                ((XPrCmd)cmd).IsDelayed = true;
-                                ((XPrCmd)cmd).OrgExecuteAtTime = ((XPrCmd)cmd).ExecuteAtTime;
+                                cmd.IsDelayed = true;
+                                cmd.OrgExecuteAtTime = cmd.ExecuteAtTime;
                             }
                             if (bModifyCmd)
                             {
-                                ((XPrCmd)cmd).ExecuteAtTime = cmdCheck.ExecuteAtTime;
+                                cmd.ExecuteAtTime = cmdCheck.ExecuteAtTime;
                             }
-                            nNewSchedTick = ((XPrCmd)cmd).ExecuteAtTime;
+                            nNewSchedTick = cmd.ExecuteAtTime;
                             break;
                         }
                     }
