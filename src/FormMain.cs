@@ -2952,8 +2952,8 @@ namespace MediaFolderWatcher
             BackgroundWorker worker = (BackgroundWorker)sender;
 
             //// signal workers to watch file system if enabled
-            bool bDebugLog = false;
-            long nConsoleID = 0;
+            bool bSleepUntil = false;
+            long nWakeUpTick = 0;
 
             this.m_bFileSysWorkerStopped = false;
 
@@ -2964,7 +2964,7 @@ namespace MediaFolderWatcher
             //// worker is ready to go so start polling for work
             while (!worker.CancellationPending)
             {
-                XPrCmd objXPrCmd = Globals.FileSysCmdEng.GetNextCmd(ref bDebugLog, ref nConsoleID, "FileSysCmdEng");
+                XPrCmd objXPrCmd = Globals.FileSysCmdEng.GetNextCmd(ref bSleepUntil, ref nWakeUpTick, "FileSysCmdEng");
                 if (objXPrCmd != null && objXPrCmd.Type != XPrCmdType.None)
                 {
                     try
