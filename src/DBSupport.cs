@@ -422,7 +422,7 @@ namespace MediaFolderWatcher
                 ErrorLog.LogError("GetVideoMaxSize failed. Reason: " + ex.Message);
                 // One specific HResult is reported as -1 so the caller can tell it apart from a
                 // zero, which is replaced by the default size below.
-                if (ex.HResult == -2146233079)
+                if (ex.HResult == Globals.HRESULT_CRITICAL_FAIL)
                 {
                     return -1;
                 }
@@ -461,7 +461,7 @@ namespace MediaFolderWatcher
             catch (Exception ex)
             {
                 ErrorLog.LogError("GetImageMaxSize failed. Reason: " + ex.Message);
-                if (ex.HResult == -2146233079)
+                if (ex.HResult == Globals.HRESULT_CRITICAL_FAIL)
                 {
                     return -1;
                 }
@@ -626,7 +626,7 @@ namespace MediaFolderWatcher
                 ErrorLog.LogError("Import media for file '" + strFilePath + "' into Bin '" + objBin.Name + "' failed. Reason: " + ex.Message);
                 // The same HResult that makes the size queries return -1 is reported here as
                 // CriticalFail; every other exception is a plain Failed.
-                if (ex.HResult == -2146233079)
+                if (ex.HResult == Globals.HRESULT_CRITICAL_FAIL)
                 {
                     return ActionResult.CriticalFail;
                 }
@@ -706,7 +706,7 @@ namespace MediaFolderWatcher
             {
                 ErrorLog.LogError("Delete media file '" + strFilePath + "' in Bin '" + objBin.Name + "' failed. Reason: " + ex.Message);
                 // The same HResult is reported as CriticalFail here, in line with ImportMedia.
-                if (ex.HResult == -2146233079)
+                if (ex.HResult == Globals.HRESULT_CRITICAL_FAIL)
                 {
                     return ActionResult.CriticalFail;
                 }

@@ -32,16 +32,16 @@ namespace MediaFolderWatcher
         public static List<int> LstBinIDsSelected = new List<int>();
         public static bool AllowGeneralBin = true;
         /// <summary>
-        /// Sizes are int bytes: 250 * 1024 * 1024 = 262,144,000. int.MaxValue (2,147,483,647) caps
+        /// Sizes are int bytes: 250 * MEGABYTE = 262,144,000. int.MaxValue (2,147,483,647) caps
         /// any size here just under 2 GB.
         /// </summary>
-        public static int DefMaxVideoSizeAllowed = 250 * 1024 * 1024; // 250 MB
+        public static int DefMaxVideoSizeAllowed = 250 * MEGABYTE; // 250 MB
         public static int MaxVideoSizeAllowed = DefMaxVideoSizeAllowed;
-        public static int DefMaxImageSizeAllowed = 16 * 1024 * 1024; // 16 MB
+        public static int DefMaxImageSizeAllowed = 16 * MEGABYTE; // 16 MB
         public static int MaxImageSizeAllowed = DefMaxImageSizeAllowed;
         public static bool ActionUseParts = true;
-        public static int ActionPartSize = 30 * 1024 * 1024;
-        public static int VideoExportThreshold = 500 * 1024 * 1024;
+        public static int ActionPartSize = 30 * MEGABYTE;
+        public static int VideoExportThreshold = 500 * MEGABYTE;
         public const int HRESULT_CRITICAL_FAIL = unchecked((int)0x80131509);
         public const int MEGABYTE = 1024 * 1024;
         public static FlowUserInfo UserInfo = null;
