@@ -389,9 +389,7 @@ namespace MediaFolderWatcher
                 Globals.WritePreferences();
             }
 
-            int nWaitCtr;
-
-            nWaitCtr = 0;
+            int nWaitCtr = 0;
 
             // Waits at most 10 × 100 ms = 1 s for the worker to report it stopped; closing
             // continues either way.
@@ -668,7 +666,7 @@ namespace MediaFolderWatcher
                 // one item per hub in list order.
                 if (cboHubs.SelectedIndex >= 0)
                 {
-                    HubInfo objHub = (HubInfo)Globals.LstHubs[cboHubs.SelectedIndex];
+                    HubInfo objHub = Globals.LstHubs[cboHubs.SelectedIndex];
                     Globals.LstHubSelected[nInstNum - 1] = objHub;
                     Globals.LstHubSelectedName[nInstNum - 1] = objHub.Name;
                 }
@@ -1283,7 +1281,7 @@ namespace MediaFolderWatcher
 
             #region DropDown Lists
 
-            RadDropDownList radDropDownList = new RadDropDownList()
+            RadDropDownList objCboHub = new RadDropDownList()
             {
                 AutoSize = true,
                 Name = string.Format("CboHub{0}", nInstNum),
@@ -1295,7 +1293,6 @@ namespace MediaFolderWatcher
                 ThemeName = this.CboHub1.ThemeName,
                 BackColor = Color.Cornsilk
             };
-            RadDropDownList objCboHub = radDropDownList;
 
             objCboHub.DropDownListElement.EditableElement.BackColor = Color.Cornsilk;
             objCboHub.DropDownListElement.EditableElement.DrawFill = true;
@@ -3176,12 +3173,11 @@ namespace MediaFolderWatcher
                     {
                         ErrorLog.LogWarning(string.Format("Instance #{0}: Watch Folder is renamed to '{1}'!", nInstNum, e.FullPath));
 
-                        FileSystemWatcher objFileSysSrc = objFileSysWatcher;
-                        objFileSysSrc.EnableRaisingEvents = false;
+                        objFileSysWatcher.EnableRaisingEvents = false;
                         // Only the watcher path follows the renamed root. Globals.LstWatchFolders
                         // and the folder text box keep the old path.
-                        objFileSysSrc.Path = e.FullPath;
-                        objFileSysSrc.EnableRaisingEvents = true;
+                        objFileSysWatcher.Path = e.FullPath;
+                        objFileSysWatcher.EnableRaisingEvents = true;
                     }
                     else if (!this.isFileExtAllowed(e.FullPath, Globals.LstAllowedFileExts[nInstNum-1]))
                     {
