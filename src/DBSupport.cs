@@ -197,14 +197,14 @@ namespace MediaFolderWatcher
                     }
                     else
                     {
-                        foreach (XElement cg in xDoc.Descendants("MediaBin"))
+                        foreach (XElement binElm in xDoc.Descendants("MediaBin"))
                         {
                             BinInfo objBin = new BinInfo();
-                            objBin.ID = Convert.ToInt32(cg.Element("Id").Value);
-                            objBin.ParentID = Convert.ToInt32(cg.Element("ParentId").Value);
-                            objBin.Name = decodeWebSafeString(cg.Element("Name").Value);
-                            objBin.BroadcastName = decodeWebSafeString(cg.Element("BroadcastName").Value);
-                            objBin.Count = Convert.ToInt32(cg.Element("Count").Value);
+                            objBin.ID = Convert.ToInt32(binElm.Element("Id").Value);
+                            objBin.ParentID = Convert.ToInt32(binElm.Element("ParentId").Value);
+                            objBin.Name = decodeWebSafeString(binElm.Element("Name").Value);
+                            objBin.BroadcastName = decodeWebSafeString(binElm.Element("BroadcastName").Value);
+                            objBin.Count = Convert.ToInt32(binElm.Element("Count").Value);
 
                             lstBins.Add(objBin);
                         }

@@ -258,13 +258,13 @@ namespace MediaFolderWatcher
                 }
             }
             int iRetryRemove = 0;
-            bool bRemovedFile = false;
-            while (!bRemovedFile && iRetryRemove < 10)
+            bool bRemovedFolder = false;
+            while (!bRemovedFolder && iRetryRemove < 10)
             {
                 try
                 {
                     Directory.Delete(strFolder, true);
-                    bRemovedFile = true;
+                    bRemovedFolder = true;
                 }
                 catch
                 {
