@@ -46,7 +46,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job01_StartShowsPreferencesAndCancelEndsTheProgram()
+        public void StartShowsPreferencesAndCancelEndsTheProgram()
         {
             AppSession.WriteSettings();
             string strShownUrl = null;
@@ -62,7 +62,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job02_SignInReadsFlowSettingsAndAWrongPasswordEndsTheProgram()
+        public void SignInReadsFlowSettingsAndAWrongPasswordEndsTheProgram()
         {
             AppSession.WriteSettings();
             using (AppSession app = new AppSession(frm => answerPrefs(frm, TestFlow.Url, TestFlow.User, TestFlow.Password)))
@@ -83,7 +83,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job03_HubsFillTheComboAndAChosenBinIsKept()
+        public void HubsFillTheComboAndAChosenBinIsKept()
         {
             AppSession.WriteSettings("Hubs|Hub Name #1|Beta");
             using (AppSession app = new AppSession())
@@ -128,7 +128,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job04_FileFiltersSetTheAllowedFilesOnOkOnly()
+        public void FileFiltersSetTheAllowedFilesOnOkOnly()
         {
             AppSession.WriteSettings();
             using (AppSession app = new AppSession())
@@ -158,7 +158,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job05_WatchFolderMustExistAndDifferBetweenTabs()
+        public void WatchFolderMustExistAndDifferBetweenTabs()
         {
             AppSession.WriteSettings();
             string strDir = TestFlow.TempDir("watch");
@@ -181,7 +181,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job06_StartWatchingNeedsAllInputsAndLocksThem()
+        public void StartWatchingNeedsAllInputsAndLocksThem()
         {
             string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = new AppSession())
@@ -208,7 +208,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job07_NewFilesOfAllowedTypesAreImported()
+        public void NewFilesOfAllowedTypesAreImported()
         {
             string strDir = AppSession.WriteWatchSettings();
             Directory.CreateDirectory(Path.Combine(strDir, "sub"));
@@ -227,7 +227,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job08_ChangedFilesAreImportedAgain()
+        public void ChangedFilesAreImportedAgain()
         {
             string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
@@ -243,7 +243,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job09_RenamedFilesAreImportedUnderTheNewName()
+        public void RenamedFilesAreImportedUnderTheNewName()
         {
             string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
@@ -258,7 +258,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job10_DeletedFilesAreRemovedFromTheBin()
+        public void DeletedFilesAreRemovedFromTheBin()
         {
             string strDir = AppSession.WriteWatchSettings();
             using (AppSession app = startWatching())
@@ -273,7 +273,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job11_FileActionPreferencesAreKept()
+        public void FileActionPreferencesAreKept()
         {
             AppSession.WriteSettings();
             using (AppSession app = new AppSession())
@@ -296,7 +296,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job12_InstancesAreAddedRenamedAndClosed()
+        public void InstancesAreAddedRenamedAndClosed()
         {
             AppSession.WriteSettings();
             using (AppSession app = new AppSession())
@@ -334,7 +334,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job13_StartAllStopAllAndStartWatchingOnLaunch()
+        public void StartAllStopAllAndStartWatchingOnLaunch()
         {
             AppSession.WriteWatchSettings("Setup|Start Watching All Instances on App Launch|True");
             using (AppSession app = new AppSession())
@@ -354,7 +354,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job14_ChangedPreferencesReloadTheHubsFromTheNewServer()
+        public void ChangedPreferencesReloadTheHubsFromTheNewServer()
         {
             string strOtherUrl = TestFlow.StartServer(TestFlow.DATA.Replace("name='Alpha'", "name='Gamma'").Replace("name='Beta'", "name='Delta'"));
             AppSession.WriteSettings();
@@ -374,7 +374,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job15_HelpMenuAnswersFromTheLogAndUpdateFiles()
+        public void HelpMenuAnswersFromTheLogAndUpdateFiles()
         {
             AppSession.WriteSettings();
             string strUpdates = Path.Combine(Utilities.BaseCommonAppPath(), "updates.ini");
@@ -423,7 +423,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job16_ClearMessagesAndExitSavesTheTabs()
+        public void ClearMessagesAndExitSavesTheTabs()
         {
             string strDir = AppSession.WriteWatchSettings();
             string strOther = TestFlow.TempDir("other");
@@ -444,7 +444,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job17_ASecondStartWhileOneRunsEndsAtOnce()
+        public void ASecondStartWhileOneRunsEndsAtOnce()
         {
             AppSession.WriteSettings();
             AppSession.ResetGlobals();
@@ -471,7 +471,7 @@ namespace MediaFolderWatcher.Tests
         }
 
         [Fact]
-        public void Job18_CreateBinAndListItsMedia()
+        public void CreateBinAndListItsMedia()
         {
             TestFlow.Use();
             DBSupport objDb = new DBSupport();
